@@ -72,11 +72,6 @@ namespace UnityEngine
 
 		public Transform transform { get { return gameObject.transform; } }
 
-		public T GetComponent<T> () where T : class
-		{
-			return gameObject.GetComponent<T> ();
-		}
-
 		public T[] GetComponents<T> () where T : class
 		{
 			return gameObject.GetComponents<T> ();
