@@ -18,12 +18,9 @@ public class TransformCarControllerAI : MonoBehaviour
 		transform.position = position;
 	}
 
-	// Moves over to the next lane on the right, or back to lane 3 from lane 4.
+	// Moves over to the next lane on the right, or back to lane 3 from lane 4; Update places it there.
 	public void DecideLaneChanging ()
 	{
 		lane = lane == 4 ? 3 : lane + 1;
-		Vector3 position = transform.position;
-		position.x = LaneX [lane - 1];
-		transform.position = position;
 	}
 }
