@@ -428,6 +428,7 @@ namespace UnityEngine
 		// Drops the scene with its invokes and coroutines, builds the level, then wakes every active object.
 		public static void LoadLevel (int index)
 		{
+			Action build = levels [index].Value;
 			foreach (GameObject go in objects.Where (o => o.activeInHierarchy).ToArray ())
 				Deactivate (go, false);
 			objects.Clear ();
@@ -435,7 +436,7 @@ namespace UnityEngine
 			routines.Clear ();
 			loadedLevel = index;
 			loading = true;
-			levels [index].Value ();
+			build ();
 			loading = false;
 			foreach (GameObject go in objects.ToArray ())
 				if (go.activeInHierarchy)
