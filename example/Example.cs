@@ -101,7 +101,7 @@ public static class Example
 		TransformCarController car = PlayerCar ();
 		if (car == null)
 			return;
-		foreach (MonoBehaviour other in traffic.ToArray ()) {
+		foreach (MonoBehaviour other in traffic) {
 			Vector3 a = other.transform.position, b = car.transform.position;
 			if (!other.gameObject.activeInHierarchy || Math.Abs (a.x - b.x) >= 1.6f || Math.Abs (a.z - b.z) >= 4) {
 				touching.Remove (other);
