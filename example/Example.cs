@@ -101,8 +101,9 @@ public static class Example
 		TransformCarController car = PlayerCar ();
 		if (car == null)
 			return;
+		Vector3 b = car.transform.position;
 		foreach (MonoBehaviour other in traffic) {
-			Vector3 a = other.transform.position, b = car.transform.position;
+			Vector3 a = other.transform.position;
 			if (!other.gameObject.activeInHierarchy || Math.Abs (a.x - b.x) >= 1.6f || Math.Abs (a.z - b.z) >= 4) {
 				touching.Remove (other);
 			} else if (touching.Add (other)) {
