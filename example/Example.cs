@@ -289,7 +289,7 @@ public static class Example
 		return store;
 	}
 
-	static GameObject[] Row (string prefix, int count)
+	public static GameObject[] Row (string prefix, int count)
 	{
 		return Enumerable.Range (1, count).Select (i => new GameObject (prefix + "0" + i)).ToArray ();
 	}

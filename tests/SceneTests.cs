@@ -18,18 +18,13 @@ public class SceneTests
 		Engine.LoadLevel (0);
 	}
 
-	static GameObject[] Objects (string prefix, int count)
-	{
-		return Enumerable.Range (1, count).Select (i => new GameObject (prefix + "0" + i)).ToArray ();
-	}
-
 	[Fact]
 	public void ShowroomShowsOnlyTheChosenCar ()
 	{
 		GameObject[] cars = null;
 		Play (() => {
 			CarSelector selector = new GameObject ("CarSelector").AddComponent<CarSelector> ();
-			cars = Objects ("Car", 7);
+			cars = Example.Row ("Car", 7);
 			foreach (GameObject car in cars)
 				car.transform.parent = selector.transform;
 			selector.cars = cars;
@@ -60,7 +55,7 @@ public class SceneTests
 		ChangeCar change = null;
 		Play (() => {
 			change = new GameObject ("ChangeCar").AddComponent<ChangeCar> ();
-			change.Cars = Objects ("Car", 7);
+			change.Cars = Example.Row ("Car", 7);
 			foreach (GameObject car in change.Cars)
 				car.AddComponent<TransformCarController> ();
 			change.gui = new GameObject ("CarGUI").AddComponent<CarGUI> ();
@@ -115,7 +110,7 @@ public class SceneTests
 		ChangeEnv change = null;
 		Play (() => {
 			change = new GameObject ("ChangeEnv").AddComponent<ChangeEnv> ();
-			change.Envs = Objects ("Env", 3);
+			change.Envs = Example.Row ("Env", 3);
 		});
 		Assert.Equal (new[] { true, false, false }, change.Envs.Select (e => e.activeSelf));
 		Engine.Press ("ChangeEnv");
