@@ -235,6 +235,8 @@ public class InGameNotifier : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
+		PlayGamesPlatform.Activate ();
+		Social.localUser.Authenticate (ProcessAuthentication);
 		AppLovin.SetSdkKey ("APPLOVIN_SDK_KEY");
 		AppLovin.InitializeSdk ();
 		AppLovin.SetUnityAdListener ("ApplovinListener");
@@ -676,6 +678,7 @@ public class InGameNotifier : MonoBehaviour
 	{
 		if (isGameStarted) {
 			UpdateGUI ();
+			updateEnemyCar ();
 			// Time at top speed runs from the frame velo reaches MaxSpeed until the frame it drops
 			// below. Each stretch is added to elapsedTime, which feeds the payout.
 			if (CurrentCar.velo >= CurrentCar.MaxSpeed) {
@@ -855,9 +858,8 @@ public class InGameNotifier : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Honks and asks the AI car in the player's lane with the smallest z offset to change lane.
-	/// Cars behind have a negative offset and can be picked too. Nothing happens in lane 0 or if
-	/// that offset is 20 or more.
+	/// Honks and asks the nearest AI car ahead in the player's lane (z offset 0 or more) to change
+	/// lane. Nothing happens in lane 0 or if that offset is 20 or more.
 	/// </summary>
 	public void OnHornPress ()
 	{
@@ -879,7 +881,7 @@ public class InGameNotifier : MonoBehaviour
 		}
 		if (Shared.Instance.mode == 1 || Shared.Instance.mode == 3) {
 			for (int i = 0; i < AICars.Length; i++) {
-				if (AICars [i].lane == currPLayerLane) {
+				if (AICars [i].lane == currPLayerLane && AICars [i].transform.position.z >= CurrentCar.transform.position.z) {
 					if (AICars [i].transform.position.z - CurrentCar.transform.position.z < minZ) {
 						minZ = AICars [i].transform.position.z - CurrentCar.transform.position.z;
 						targetCar = AICars [i];
@@ -889,7 +891,7 @@ public class InGameNotifier : MonoBehaviour
 		}
 		if (Shared.Instance.mode == 2) {
 			for (int i = 0; i < AICars2Way.Length; i++) {
-				if (AICars2Way [i].lane == currPLayerLane) {
+				if (AICars2Way [i].lane == currPLayerLane && AICars2Way [i].transform.position.z >= CurrentCar.transform.position.z) {
 					if (AICars2Way [i].transform.position.z - CurrentCar.transform.position.z < minZ) {
 						minZ = AICars2Way [i].transform.position.z - CurrentCar.transform.position.z;
 						targetCar = AICars2Way [i];
@@ -924,6 +926,7 @@ public class InGameNotifier : MonoBehaviour
 	public void PopupYesClick ()
 	{
 		AudioListener.volume = 1;
+		Time.timeScale = 1;
 		Application.LoadLevelAsync (0);
 	}
 
