@@ -31,6 +31,7 @@ namespace GooglePlayGames
 		public void ReportScore (long score, string board, Action<bool> callback)
 		{
 			long old;
+			Debug.Log ("Play Games: score " + score + " reported to " + board);
 			if (authenticated && (!best.TryGetValue (board, out old) || score > old))
 				best [board] = score;
 			callback (authenticated);

@@ -401,13 +401,11 @@ namespace UnityEngine
 		internal static bool loading;
 		internal static int loadedLevel, pendingLevel = -1;
 
-		// A fresh start: no levels, time 0 at full speed, no input, PlayerPrefs from this file.
+		// A fresh start: the scene dropped, no levels, time 0 at full speed, no input, PlayerPrefs from this file.
 		public static void Reset (string prefsFile)
 		{
+			Drop ();
 			levels.Clear ();
-			objects.Clear ();
-			invokes.Clear ();
-			routines.Clear ();
 			pendingLevel = -1;
 			Time.now = 0;
 			Time.timeScale = 1;
@@ -429,11 +427,7 @@ namespace UnityEngine
 		public static void LoadLevel (int index)
 		{
 			Action build = levels [index].Value;
-			foreach (GameObject go in objects.Where (o => o.activeInHierarchy).ToArray ())
-				Deactivate (go, false);
-			objects.Clear ();
-			invokes.Clear ();
-			routines.Clear ();
+			Drop ();
 			loadedLevel = index;
 			loading = true;
 			build ();
@@ -441,6 +435,16 @@ namespace UnityEngine
 			foreach (GameObject go in objects.ToArray ())
 				if (go.activeInHierarchy)
 					Activate (go, true);
+		}
+
+		// The active objects get OnDisable, as when a scene is unloaded.
+		static void Drop ()
+		{
+			foreach (GameObject go in objects.Where (o => o.activeInHierarchy).ToArray ())
+				Deactivate (go, false);
+			objects.Clear ();
+			invokes.Clear ();
+			routines.Clear ();
 		}
 
 		public static void Frames (int count)
