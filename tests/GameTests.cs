@@ -44,6 +44,15 @@ public class GameTests
 		return (string)typeof (InApp).GetField (name, BindingFlags.NonPublic | BindingFlags.Static).GetRawConstantValue ();
 	}
 
+	// The player at the right of lane 2 and the lane-3 car dz from it; an overtake counts up to 5 behind.
+	static void OverTake (InGameNotifier game, float dz)
+	{
+		Transform car = Example.PlayerCar ().transform;
+		car.position = new Vector3 (-0.3f, 0, car.position.z);
+		game.AICars [2].transform.position = new Vector3 (1.107f, 0, car.position.z + dz);
+		game.OverTakes ();
+	}
+
 	[Fact]
 	public void StoreGivesOnlyWhatIsPaidOrOwned ()
 	{
@@ -134,12 +143,8 @@ public class GameTests
 		Frames (20);
 		Assert.Equal ("75", game.health.text);
 
-		// An overtake: a car just to the right and up to 5 behind.
-		car.transform.position = new Vector3 (-0.3f, 0, car.transform.position.z);
-		game.AICars [2].transform.position = new Vector3 (1.107f, 0, car.transform.position.z - 2);
-		game.OverTakes ();
-		game.AICars [2].transform.position = new Vector3 (1.107f, 0, car.transform.position.z - 6);
-		game.OverTakes ();
+		OverTake (game, -2);
+		OverTake (game, -6);
 		Assert.Equal ("1", game.overtakeLabel.text);
 
 		// Mode 2: when the shown car of an oncoming pair has passed, the other takes its place ahead.
@@ -181,9 +186,7 @@ public class GameTests
 		Engine.Hold ("Brake");
 		Frames (2);
 		Engine.Release ("Brake");
-		car.transform.position = new Vector3 (-0.3f, 0, car.transform.position.z);
-		game.AICars [2].transform.position = new Vector3 (1.107f, 0, car.transform.position.z - 2);
-		game.OverTakes ();
+		OverTake (game, -2);
 		return Log (() => {
 			for (int i = 0; i < 4; i++)
 				car.gameObject.SendMessage ("OnCollisionEnter");
