@@ -9,13 +9,22 @@ using Xunit;
 // The store and the race, on the example's levels as the game loads them.
 public class GameTests
 {
+	// Frames from the race's first frame until Begin has run: 3, 2, 1 and GO take 3.5 s.
+	const int Countdown = 211;
+
 	// A fresh phone in this mode, the race loaded and its countdown over.
 	static InGameNotifier Race (int mode)
 	{
 		Example.Launch (Path.GetTempFileName ());
 		Shared.Instance.mode = mode;
+		return Restart ();
+	}
+
+	// The race loaded again and its countdown over.
+	static InGameNotifier Restart ()
+	{
 		Engine.LoadLevel (1);
-		Frames (211);
+		Frames (Countdown);
 		return Example.Notifier;
 	}
 
@@ -116,7 +125,7 @@ public class GameTests
 		Assert.Equal (1, game.count3.alpha);
 		Assert.Equal (0, car.transform.position.z);
 		Assert.DoesNotContain (game.AICars2WayOp, ai => ai.gameObject.activeSelf);
-		Frames (151);
+		Frames (Countdown - 60);
 		Assert.Equal (0, game.count3.alpha);
 		Assert.Equal (new[] { 0.9f, 0.06f, 0.012f, 0.15f }, new[] { car.MaxSpeed, car.MaxSteer, car.brakeValue, car.MinSpeed });
 		Assert.DoesNotContain (game.AICars, ai => ai.gameObject.activeSelf);
@@ -149,9 +158,7 @@ public class GameTests
 
 		// Mode 2: when the shown car of an oncoming pair has passed, the other takes its place ahead.
 		Shared.Instance.mode = 2;
-		Engine.LoadLevel (1);
-		Frames (211);
-		game = Example.Notifier;
+		game = Restart ();
 		float z = Example.PlayerCar ().transform.position.z;
 		game.AICars2WayOp [0].transform.position = new Vector3 (-3.02f, 0, z - 1);
 		Frames (1);
@@ -215,7 +222,7 @@ public class GameTests
 		game.OnGameOverScreenRaceClick ();
 		Frames (1);
 		Assert.NotSame (game, Example.Notifier);
-		Frames (211);
+		Frames (Countdown);
 		game = Example.Notifier;
 		log = Crash (game);
 		Assert.Equal (((int.Parse (game.GameOverDistanceMoney.text) + 50) * 2).ToString (), game.totalMoney.text);
@@ -263,7 +270,7 @@ public class GameTests
 		game.OnPauseScreenRaceClick ();
 		Frames (1);
 		Assert.NotSame (game, Example.Notifier);
-		Frames (211);
+		Frames (Countdown);
 		Assert.Equal (new[] { false, true }, Example.Ctrls.Select (c => c.activeSelf));
 		Assert.Equal (2, Shared.Instance.Steeringmode);
 
@@ -274,8 +281,8 @@ public class GameTests
 		Frames (1);
 		Assert.Equal ("Menu", Application.loadedLevelName);
 		Shared.Instance.mode = 1;
-		Engine.LoadLevel (1);
-		Frames (212);
+		Restart ();
+		Frames (1);
 		Assert.True (Example.PlayerCar ().transform.position.z > 0);
 	}
 
@@ -368,8 +375,6 @@ public class GameTests
 		}
 		Assert.Equal (1, Shared.Instance.isRemoveAdsDone ());
 		Assert.False (game.adsBt.enabled);
-		Engine.LoadLevel (1);
-		Frames (211);
-		Assert.False (Example.Notifier.adsBt.enabled);
+		Assert.False (Restart ().adsBt.enabled);
 	}
 }
