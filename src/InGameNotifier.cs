@@ -712,7 +712,7 @@ public class InGameNotifier : MonoBehaviour
 		if (!CurrentCar.isDestroyed) {
 			// The cast applies to distanceCovered alone. Example: 1234.7 becomes 1234 / 100 + 0.01
 			// = 12.35, shown as km. This text is parsed again for the payout.
-			distance.text = ((int)CurrentCar.distanceCovered / 100f + 0.01).ToString ();
+			distance.text = ((int)CurrentCar.distanceCovered / 100f + 0.01).ToString ("0.##");
 			// Example: 1234.7 / 10 = 123.47, truncated to a score of 123.
 			score.text = ((int)(CurrentCar.distanceCovered / 10)).ToString ();
 		}
@@ -756,6 +756,9 @@ public class InGameNotifier : MonoBehaviour
 			// Payout is 10 per km, 20 per overtake and 10 per second at top speed. Example: 5.2
 			// km, 3 overtakes and 4.5 s give 52 + 60 + 45 = 157, or 314 with the multiplier.
 			GameOverDistanceMoney.text = ((float.Parse (distance.text) * 10)).ToString("f0");
+			// A top-speed stretch still open when the run ends counts too.
+			if (isFast)
+				elapsedTime = elapsedTime + (Time.time - timeStart);
 			totalSpeed.text = elapsedTime.ToString ("00.0") + " S";
 			overtake.text = overTakeCount.ToString ();
 			overtakeMoney.text = (overTakeCount * 20).ToString ();

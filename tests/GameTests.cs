@@ -183,6 +183,8 @@ public class GameTests
 		Frames (120);
 		Assert.Equal ("0.0s", game.timerLabel.text);
 		Assert.Equal (1, game.GameOverScreen.alpha);
+		// Flat out from about 2.8 s to the end: the stretch still open is paid.
+		Assert.Equal ("57.2 S", game.totalSpeed.text);
 	}
 
 	// Top speed for 3 s, a brake, one overtake, then four hits end the run.
