@@ -40,7 +40,7 @@ public class InGameNotifier : MonoBehaviour
 	public UILabel overtake;
 	public UILabel overtakeMoney;
 	public UILabel totalMoney;
-	private int tempLane2;
+	private int playerLane;
 	private int overTakeCount;
 	private bool isFast;
 	private float timeStart;
@@ -494,15 +494,15 @@ public class InGameNotifier : MonoBehaviour
 		// Lane bands by x. The gaps between bands, and anything outside ±3.7723, give lane 0,
 		// which never counts an overtake or finds a horn target.
 		if (CurrentCar.transform.position.x > -3.7723f && CurrentCar.transform.position.x < -2.2696f) {
-			tempLane2 = 1;
+			playerLane = 1;
 		} else if (CurrentCar.transform.position.x > -2.0485f && CurrentCar.transform.position.x < -0.165f) {
-			tempLane2 = 2;
+			playerLane = 2;
 		} else if (CurrentCar.transform.position.x > 0.165f && CurrentCar.transform.position.x < 2.0485f) {
-			tempLane2 = 3;
+			playerLane = 3;
 		} else if (CurrentCar.transform.position.x > 2.2696f && CurrentCar.transform.position.x < 3.7723f) {
-			tempLane2 = 4;
+			playerLane = 4;
 		} else {
-			tempLane2 = 0;
+			playerLane = 0;
 		}
 
 		// An overtake counts when an AI car in the lane just right of the player is 1 to 1.8 units
@@ -511,7 +511,7 @@ public class InGameNotifier : MonoBehaviour
 		// each time.
 		if (Shared.Instance.mode == 1 || Shared.Instance.mode == 3) {
 			for (int j = 0; j < AICars.Length; j++) {
-				if (tempLane2 == 1 && AICars [j].lane == 2) {
+				if (playerLane == 1 && AICars [j].lane == 2) {
 					if ((CurrentCar.transform.position.x - AICars [j].transform.position.x) > -1.8) {
 						if ((CurrentCar.transform.position.x - AICars [j].transform.position.x) < -1) {
 							if ((AICars [j].transform.position.z - CurrentCar.transform.position.z) < 0) {
@@ -527,7 +527,7 @@ public class InGameNotifier : MonoBehaviour
 						}
 					}
 				}
-				if (tempLane2 == 2 && AICars [j].lane == 3) {
+				if (playerLane == 2 && AICars [j].lane == 3) {
 					if ((CurrentCar.transform.position.x - AICars [j].transform.position.x) > -1.8) {
 						if ((CurrentCar.transform.position.x - AICars [j].transform.position.x) < -1) {
 							if ((AICars [j].transform.position.z - CurrentCar.transform.position.z) < 0) {
@@ -541,7 +541,7 @@ public class InGameNotifier : MonoBehaviour
 						}
 					}
 				}
-				if (tempLane2 == 3 && AICars [j].lane == 4) {
+				if (playerLane == 3 && AICars [j].lane == 4) {
 					if ((CurrentCar.transform.position.x - AICars [j].transform.position.x) > -1.8) {
 						if ((CurrentCar.transform.position.x - AICars [j].transform.position.x) < -1) {
 							if ((AICars [j].transform.position.z - CurrentCar.transform.position.z) < 0) {
@@ -558,7 +558,7 @@ public class InGameNotifier : MonoBehaviour
 			}
 		} else if (Shared.Instance.mode == 2) {
 			for (int j = 0; j < AICars2Way.Length; j++) {
-				if (tempLane2 == 1 && AICars2Way [j].lane == 2) {
+				if (playerLane == 1 && AICars2Way [j].lane == 2) {
 					if ((CurrentCar.transform.position.x - AICars2Way [j].transform.position.x) > -1.8) {
 						if ((CurrentCar.transform.position.x - AICars2Way [j].transform.position.x) < -1) {
 							if ((AICars2Way [j].transform.position.z - CurrentCar.transform.position.z) < 0) {
@@ -572,7 +572,7 @@ public class InGameNotifier : MonoBehaviour
 						}
 					}
 				}
-				if (tempLane2 == 2 && AICars2Way [j].lane == 3) {
+				if (playerLane == 2 && AICars2Way [j].lane == 3) {
 					if ((CurrentCar.transform.position.x - AICars2Way [j].transform.position.x) > -1.8) {
 						if ((CurrentCar.transform.position.x - AICars2Way [j].transform.position.x) < -1) {
 							if ((AICars2Way [j].transform.position.z - CurrentCar.transform.position.z) < 0) {
@@ -586,7 +586,7 @@ public class InGameNotifier : MonoBehaviour
 						}
 					}
 				}
-				if (tempLane2 == 3 && AICars2Way [j].lane == 4) {
+				if (playerLane == 3 && AICars2Way [j].lane == 4) {
 					if ((CurrentCar.transform.position.x - AICars2Way [j].transform.position.x) > -1.8) {
 						if ((CurrentCar.transform.position.x - AICars2Way [j].transform.position.x) < -1) {
 							if ((AICars2Way [j].transform.position.z - CurrentCar.transform.position.z) < 0) {
@@ -602,7 +602,7 @@ public class InGameNotifier : MonoBehaviour
 				}
 			}
 			for (int j = 0; j < AICars2WayOp.Length; j++) {
-				if (tempLane2 == 1 && AICars2WayOp [j].lane == 2) {
+				if (playerLane == 1 && AICars2WayOp [j].lane == 2) {
 					if ((CurrentCar.transform.position.x - AICars2WayOp [j].transform.position.x) > -1.8) {
 						if ((CurrentCar.transform.position.x - AICars2WayOp [j].transform.position.x) < -1) {
 							if ((AICars2WayOp [j].transform.position.z - CurrentCar.transform.position.z) < 0) {
@@ -616,7 +616,7 @@ public class InGameNotifier : MonoBehaviour
 						}
 					}
 				}
-				if (tempLane2 == 2 && AICars2WayOp [j].lane == 3) {
+				if (playerLane == 2 && AICars2WayOp [j].lane == 3) {
 					if ((CurrentCar.transform.position.x - AICars2WayOp [j].transform.position.x) > -1.8) {
 						if ((CurrentCar.transform.position.x - AICars2WayOp [j].transform.position.x) < -1) {
 							if ((AICars2WayOp [j].transform.position.z - CurrentCar.transform.position.z) < 0) {
@@ -630,7 +630,7 @@ public class InGameNotifier : MonoBehaviour
 						}
 					}
 				}
-				if (tempLane2 == 3 && AICars2WayOp [j].lane == 4) {
+				if (playerLane == 3 && AICars2WayOp [j].lane == 4) {
 					if ((CurrentCar.transform.position.x - AICars2WayOp [j].transform.position.x) > -1.8) {
 						if ((CurrentCar.transform.position.x - AICars2WayOp [j].transform.position.x) < -1) {
 							if ((AICars2WayOp [j].transform.position.z - CurrentCar.transform.position.z) < 0) {
@@ -870,21 +870,21 @@ public class InGameNotifier : MonoBehaviour
 		hornAudio.Play ();
 		TransformCarControllerAI targetCar = null;
 		float minZ = 1000000f;
-		int currPLayerLane;
+		int currPlayerLane;
 		if (CurrentCar.transform.position.x > -3.7723f && CurrentCar.transform.position.x < -2.2696f) {
-			currPLayerLane = 1;
+			currPlayerLane = 1;
 		} else if (CurrentCar.transform.position.x > -2.0485f && CurrentCar.transform.position.x < -0.165f) {
-			currPLayerLane = 2;
+			currPlayerLane = 2;
 		} else if (CurrentCar.transform.position.x > 0.165f && CurrentCar.transform.position.x < 2.0485f) {
-			currPLayerLane = 3;
+			currPlayerLane = 3;
 		} else if (CurrentCar.transform.position.x > 2.2696f && CurrentCar.transform.position.x < 3.7723f) {
-			currPLayerLane = 4;
+			currPlayerLane = 4;
 		} else {
-			currPLayerLane = 0;
+			currPlayerLane = 0;
 		}
 		if (Shared.Instance.mode == 1 || Shared.Instance.mode == 3) {
 			for (int i = 0; i < AICars.Length; i++) {
-				if (AICars [i].lane == currPLayerLane && AICars [i].transform.position.z >= CurrentCar.transform.position.z) {
+				if (AICars [i].lane == currPlayerLane && AICars [i].transform.position.z >= CurrentCar.transform.position.z) {
 					if (AICars [i].transform.position.z - CurrentCar.transform.position.z < minZ) {
 						minZ = AICars [i].transform.position.z - CurrentCar.transform.position.z;
 						targetCar = AICars [i];
@@ -894,7 +894,7 @@ public class InGameNotifier : MonoBehaviour
 		}
 		if (Shared.Instance.mode == 2) {
 			for (int i = 0; i < AICars2Way.Length; i++) {
-				if (AICars2Way [i].lane == currPLayerLane && AICars2Way [i].transform.position.z >= CurrentCar.transform.position.z) {
+				if (AICars2Way [i].lane == currPlayerLane && AICars2Way [i].transform.position.z >= CurrentCar.transform.position.z) {
 					if (AICars2Way [i].transform.position.z - CurrentCar.transform.position.z < minZ) {
 						minZ = AICars2Way [i].transform.position.z - CurrentCar.transform.position.z;
 						targetCar = AICars2Way [i];
